@@ -28,7 +28,7 @@ namespace UiPath.Driver.Logging.Shared
         public static LogLevel EnabledLevel { get; }
         public static int? MaxMessageSize { get; }
 
-        private static readonly List<ILogWriter> s_logWriters = new();
+        private static readonly List<ILogWriter> s_logWriters = new() { new StandardErrorLogWriter() };
 
         public static readonly int s_MaxMessageSize = 10240;
 

@@ -1,0 +1,15 @@
+using System;
+
+namespace UiPath.Driver.Logging.Shared
+{
+    /// <summary>
+    /// Writes each entry as one line on standard error.
+    /// </summary>
+    internal class StandardErrorLogWriter : ILogWriter
+    {
+        public void WriteLog(LogEntry e)
+        {
+            Console.Error.WriteLine($"[{e.FileName}.{e.MemberName}] {e.Message}");
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace UiPath.Portable.Shared.Services.Contracts
+{
+    internal interface IPlatformInformation
+    {
+        bool IsWindows { get; }
+    }
+}
