@@ -13,8 +13,9 @@ namespace Examples
                 case "winforms": WinFormsExample.Run(); return 0;
                 case "portable": PortableExample.Run(); return 0;
                 case "recorder": RecorderExample.Run(); return 0;
+                case "webapp": WebAppExample.Run(); return 0;
                 default:
-                    Console.Error.WriteLine("usage: Examples.exe winforms|portable|recorder");
+                    Console.Error.WriteLine("usage: Examples.exe winforms|portable|recorder|webapp");
                     return 2;
             }
         }

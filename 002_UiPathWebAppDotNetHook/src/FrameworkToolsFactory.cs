@@ -1,6 +1,7 @@
 using System;
 using System.Runtime.CompilerServices;
 using System.Windows.Interop;
+using UiPath.ManagedDotNetHook;
 
 namespace UiPath.WebAppDotNetHook
 {
