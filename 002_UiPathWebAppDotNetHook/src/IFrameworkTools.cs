@@ -8,6 +8,16 @@ namespace UiPath.WebAppDotNetHook
         object Raw { get; }
     }
 
+    internal class RawVisual : IVisual
+    {
+        public RawVisual(object raw)
+        {
+            Raw = raw;
+        }
+
+        public object Raw { get; }
+    }
+
     /// <summary>
     /// Screen positions from the UI framework that owns a window.
     /// </summary>

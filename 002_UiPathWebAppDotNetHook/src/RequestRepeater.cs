@@ -71,9 +71,9 @@ namespace UiPath.WebAppDotNetHook
                     return innerRes;
                 }
 
-                // Only forwards to other frames count toward the limit; same-frame repeats are
-                // bounded only by the timeout.
-                if (crossFrameForward.Data.ForwardType != CrossFrameForwardType.ToSameFrame)
+                // Same-frame repeats count toward the limit; other forward kinds end below as parse
+                // errors.
+                if (crossFrameForward.Data.ForwardType == CrossFrameForwardType.ToSameFrame)
                 {
                     callFwdCount += 1;
                     if (callFwdCount >= s_MaxFwdRetryCount)

@@ -9,16 +9,6 @@ namespace UiPath.WebAppDotNetHook
     /// </summary>
     internal class WPFTools : IFrameworkTools
     {
-        private class WpfVisual : IVisual
-        {
-            public WpfVisual(Visual visual)
-            {
-                Raw = visual;
-            }
-
-            public object Raw { get; }
-        }
-
         private readonly Visual _rootVisual;
         private readonly IntPtr _hWnd;
 
@@ -30,7 +20,7 @@ namespace UiPath.WebAppDotNetHook
 
         public static IVisual CreateVisualFromRaw(object elem)
         {
-            return (elem is Visual visual) ? new WpfVisual(visual) : null;
+            return (elem is Visual visual) ? new RawVisual(visual) : null;
         }
 
         public Rect? GetElementPosition(IVisual element)

@@ -8,16 +8,6 @@ namespace UiPath.WebAppDotNetHook
     /// </summary>
     internal class WinFormsTools : IFrameworkTools
     {
-        private class WinFormsVisual : IVisual
-        {
-            public WinFormsVisual(Control control)
-            {
-                Raw = control;
-            }
-
-            public object Raw { get; }
-        }
-
         private readonly Control _control;
         private readonly IntPtr _hWnd;
 
@@ -29,7 +19,7 @@ namespace UiPath.WebAppDotNetHook
 
         public static IVisual CreateVisualFromRaw(object elem)
         {
-            return (elem is Control control) ? new WinFormsVisual(control) : null;
+            return (elem is Control control) ? new RawVisual(control) : null;
         }
 
         public System.Windows.Rect? GetElementPosition(IVisual element)
