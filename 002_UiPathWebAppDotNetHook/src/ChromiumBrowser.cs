@@ -19,7 +19,7 @@ namespace UiPath.WebAppDotNetHook
         {
             _control = control;
             Id = id;
-            BrowserWindow = OnUiThread(() => control.Handle);
+            BrowserWindow = WinFormsTools.OnUiThread(control, () => control.Handle);
             VisualElement = FrameworkToolsFactory.CreateVisualFromRaw(control);
             // The control reports its title only when it changes.
             control.TitleChanged += (sender, e) => _title = e.Title;
@@ -32,7 +32,7 @@ namespace UiPath.WebAppDotNetHook
 
         public RequestResultCode IsLoading(out bool isLoading)
         {
-            isLoading = OnUiThread(() => _control.IsLoading);
+            isLoading = WinFormsTools.OnUiThread(_control, () => _control.IsLoading);
             return RequestResultCode.Success;
         }
 
@@ -44,18 +44,18 @@ namespace UiPath.WebAppDotNetHook
 
         public RequestResultCode GetURL(out string url)
         {
-            url = OnUiThread(() => _control.Address);
+            url = WinFormsTools.OnUiThread(_control, () => _control.Address);
             return RequestResultCode.Success;
         }
 
         public bool IsActive()
         {
-            return OnUiThread(() => _control.Visible);
+            return WinFormsTools.OnUiThread(_control, () => _control.Visible);
         }
 
         public bool SetFocus()
         {
-            return OnUiThread(() => _control.Focus());
+            return WinFormsTools.OnUiThread(_control, () => _control.Focus());
         }
 
         public async Task<RequestResultRaw> ExecuteScript(string script, TimeSpan? timeout = null)
@@ -78,11 +78,6 @@ namespace UiPath.WebAppDotNetHook
                 return new RequestResultRaw(RequestResultCode.ScriptEvalFailed, response.Message);
             }
             return new RequestResultRaw(RequestResultCode.Success, response.Result);
-        }
-
-        private T OnUiThread<T>(Func<T> get)
-        {
-            return _control.InvokeRequired ? (T)_control.Invoke(get) : get();
         }
     }
 }

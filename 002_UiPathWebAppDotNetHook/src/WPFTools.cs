@@ -10,12 +10,10 @@ namespace UiPath.WebAppDotNetHook
     internal class WPFTools : IFrameworkTools
     {
         private readonly Visual _rootVisual;
-        private readonly IntPtr _hWnd;
 
         public WPFTools(Visual rootVisual, IntPtr hWnd)
         {
             _rootVisual = rootVisual;
-            _hWnd = hWnd;
         }
 
         public static IVisual CreateVisualFromRaw(object elem)

@@ -23,10 +23,7 @@ namespace UiPath.WebAppDotNetHook
             var result = new List<IBrowser>();
             foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
             {
-                var controls = form.InvokeRequired
-                    ? (List<ChromiumWebBrowser>)form.Invoke(new System.Func<List<ChromiumWebBrowser>>(() => FindControls(form)))
-                    : FindControls(form);
-                result.AddRange(controls.Select(GetOrCreate));
+                result.AddRange(WinFormsTools.OnUiThread(form, () => FindControls(form)).Select(GetOrCreate));
             }
             return result;
         }

@@ -9,12 +9,18 @@ namespace UiPath.WebAppDotNetHook
     internal class WinFormsTools : IFrameworkTools
     {
         private readonly Control _control;
-        private readonly IntPtr _hWnd;
 
         public WinFormsTools(Control control, IntPtr hWnd)
         {
             _control = control;
-            _hWnd = hWnd;
+        }
+
+        /// <summary>
+        /// Runs get on the thread that owns the control.
+        /// </summary>
+        public static T OnUiThread<T>(Control control, Func<T> get)
+        {
+            return control.InvokeRequired ? (T)control.Invoke(get) : get();
         }
 
         public static IVisual CreateVisualFromRaw(object elem)
@@ -28,7 +34,7 @@ namespace UiPath.WebAppDotNetHook
             {
                 return null;
             }
-            return OnUiThread(() => ToRect(control.RectangleToScreen(control.ClientRectangle)));
+            return OnUiThread(_control, () => ToRect(control.RectangleToScreen(control.ClientRectangle)));
         }
 
         public System.Windows.Rect? GetTopmostWindowPosition(IVisual element)
@@ -37,12 +43,7 @@ namespace UiPath.WebAppDotNetHook
             {
                 return null;
             }
-            return OnUiThread(() => ToRect((control.TopLevelControl ?? control).Bounds));
-        }
-
-        private System.Windows.Rect? OnUiThread(Func<System.Windows.Rect?> get)
-        {
-            return _control.InvokeRequired ? (System.Windows.Rect?)_control.Invoke(get) : get();
+            return OnUiThread(_control, () => ToRect((control.TopLevelControl ?? control).Bounds));
         }
 
         private static System.Windows.Rect? ToRect(System.Drawing.Rectangle r)
