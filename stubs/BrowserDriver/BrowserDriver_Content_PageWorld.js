@@ -15,7 +15,7 @@
     window.uipath_page_world = {
         // GetHtmlAttribute
         10: function (request) {
-            return { value: rt.elementIdOf(request) ? elementOf(request).getAttribute(request.attrName) : rt.documentAttribute(request.attrName) };
+            return { value: rt.elementIdOf(request) ? rt.attributeOf(elementOf(request), request.attrName) : rt.documentAttribute(request.attrName) };
         },
         // GetHtmlRectangle: the element's box, placed on screen by the position data in the request.
         11: function (request) {

@@ -24,9 +24,14 @@ window.uipath_runtime = window.uipath_runtime || {
         });
         return new RegExp('^' + parts.join('.*') + '$').test(String(actual));
     },
+    // An attribute of any element: elements whose only interface is HTMLElement (b, em, section…)
+    // are bound by the script engine without the Element methods.
+    attributeOf: function (element, name) {
+        return Element.prototype.getAttribute.call(element, name);
+    },
     // The element's box from its inline left/top/width/height, in pixels.
     inlineBox: function (element) {
-        var style = element.getAttribute('style') || '';
+        var style = this.attributeOf(element, 'style') || '';
         function px(name) {
             var match = new RegExp('(^|;)\\s*' + name + '\\s*:\\s*(-?[\\d.]+)px').exec(style);
             return match ? parseFloat(match[2]) : 0;
