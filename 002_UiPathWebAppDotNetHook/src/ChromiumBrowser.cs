@@ -1,28 +1,23 @@
 using System;
 using System.Threading.Tasks;
 using CefSharp;
-using CefSharp.WinForms;
 using UiPath.Code.Shared.BrowserRequests;
 
 namespace UiPath.WebAppDotNetHook
 {
     /// <summary>
-    /// A ChromiumWebBrowser control of the app. The control's own members are touched on its UI
-    /// thread; scripts go through the browser's own asynchronous call.
+    /// A ChromiumWebBrowser control of the app, of either UI framework. The control's own members
+    /// are touched on its UI thread; scripts go through the browser's own asynchronous call.
     /// </summary>
-    internal class ChromiumBrowser : IBrowser
+    internal abstract class ChromiumBrowser : IBrowser
     {
-        private readonly ChromiumWebBrowser _control;
         private string _title;
 
-        public ChromiumBrowser(ChromiumWebBrowser control, string id)
+        protected ChromiumBrowser(object control, string id, IntPtr browserWindow)
         {
-            _control = control;
             Id = id;
-            BrowserWindow = WinFormsTools.OnUiThread(control, () => control.Handle);
+            BrowserWindow = browserWindow;
             VisualElement = FrameworkToolsFactory.CreateVisualFromRaw(control);
-            // The control reports its title only when it changes.
-            control.TitleChanged += (sender, e) => _title = e.Title;
         }
 
         public string Id { get; }
@@ -30,9 +25,30 @@ namespace UiPath.WebAppDotNetHook
         public IVisual VisualElement { get; }
         public bool IsModeSingleFrame => true;
 
+        protected abstract bool ControlIsLoading { get; }
+        protected abstract string ControlAddress { get; }
+        protected abstract bool ControlIsVisible { get; }
+
+        /// <summary>
+        /// Runs get on the thread that owns the control.
+        /// </summary>
+        protected abstract T OnUiThread<T>(Func<T> get);
+
+        protected abstract bool FocusControl();
+
+        protected abstract Task<JavascriptResponse> EvaluateScriptAsync(string script, TimeSpan? timeout);
+
+        /// <summary>
+        /// The control reports its title only when it changes.
+        /// </summary>
+        protected void OnTitleChanged(object sender, TitleChangedEventArgs e)
+        {
+            _title = e.Title;
+        }
+
         public RequestResultCode IsLoading(out bool isLoading)
         {
-            isLoading = WinFormsTools.OnUiThread(_control, () => _control.IsLoading);
+            isLoading = OnUiThread(() => ControlIsLoading);
             return RequestResultCode.Success;
         }
 
@@ -44,18 +60,18 @@ namespace UiPath.WebAppDotNetHook
 
         public RequestResultCode GetURL(out string url)
         {
-            url = WinFormsTools.OnUiThread(_control, () => _control.Address);
+            url = OnUiThread(() => ControlAddress);
             return RequestResultCode.Success;
         }
 
         public bool IsActive()
         {
-            return WinFormsTools.OnUiThread(_control, () => _control.Visible);
+            return OnUiThread(() => ControlIsVisible);
         }
 
         public bool SetFocus()
         {
-            return WinFormsTools.OnUiThread(_control, () => _control.Focus());
+            return OnUiThread(FocusControl);
         }
 
         public async Task<RequestResultRaw> ExecuteScript(string script, TimeSpan? timeout = null)
@@ -64,7 +80,7 @@ namespace UiPath.WebAppDotNetHook
             try
             {
                 // A zero timeout means no limit, as it does on the wire.
-                response = await _control.EvaluateScriptAsync(script, timeout > TimeSpan.Zero ? timeout : null);
+                response = await EvaluateScriptAsync(script, timeout > TimeSpan.Zero ? timeout : null);
             }
             catch (TaskCanceledException)
             {

@@ -11,7 +11,7 @@ namespace UiPath.WebAppDotNetHook
     /// </summary>
     internal class FrameworkToolsFactory
     {
-        private const string WpfAssemblyName = "PresentationCore";
+        internal const string WpfAssemblyName = "PresentationCore";
         private const string WinFormsAssemblyName = "System.Windows.Forms";
         private const int MaximumParentWindowHops = 100;
 

@@ -1,7 +1,7 @@
 // Stand-in for the CefSharp embedded browser control (CefSharp.WinForms.ChromiumWebBrowser) that
 // the web app hook finds in the host app. The Chromium runtime isn't here: the control renders
 // nothing; it parses the page it is given with AngleSharp and runs scripts in it with
-// AngleSharp.Js.
+// AngleSharp.Js. Its page code (ChromiumPage) is shared with the WPF control's stand-in.
 using System;
 using System.Threading.Tasks;
 using System.Windows.Forms;
@@ -27,19 +27,24 @@ namespace CefSharp
 
         public string Title { get; }
     }
-}
 
-namespace CefSharp.WinForms
-{
-    public class ChromiumWebBrowser : Control
+    /// <summary>
+    /// The page of a browser control: its document, address and loading state, and the scripts
+    /// run in it.
+    /// </summary>
+    internal class ChromiumPage
     {
         private readonly object _sync = new object();
+        private readonly Action<string> _titleChanged;
         private IDocument _document;
+
+        public ChromiumPage(Action<string> titleChanged)
+        {
+            _titleChanged = titleChanged;
+        }
 
         public string Address { get; private set; }
         public bool IsLoading { get; private set; }
-
-        public event EventHandler<TitleChangedEventArgs> TitleChanged;
 
         /// <summary>
         /// Shows the page as if it came from url; the task ends when the page has loaded.
@@ -57,7 +62,7 @@ namespace CefSharp.WinForms
                     _document = document;
                 }
                 IsLoading = false;
-                TitleChanged?.Invoke(this, new TitleChangedEventArgs(document.Title));
+                _titleChanged(document.Title);
             });
         }
 
@@ -65,7 +70,7 @@ namespace CefSharp.WinForms
         /// Runs the script in the page and answers its last value; a script error is an
         /// unsuccessful response, a run past the timeout a cancelled task.
         /// </summary>
-        public async Task<JavascriptResponse> EvaluateScriptAsync(string script, TimeSpan? timeout = null)
+        public async Task<JavascriptResponse> EvaluateScriptAsync(string script, TimeSpan? timeout)
         {
             Task<JavascriptResponse> run = Task.Run(() => Evaluate(script));
             if (timeout.HasValue && await Task.WhenAny(run, Task.Delay(timeout.Value)) != run)
@@ -94,5 +99,27 @@ namespace CefSharp.WinForms
                 }
             }
         }
+    }
+}
+
+namespace CefSharp.WinForms
+{
+    public class ChromiumWebBrowser : Control
+    {
+        private readonly ChromiumPage _page;
+
+        public ChromiumWebBrowser()
+        {
+            _page = new ChromiumPage(title => TitleChanged?.Invoke(this, new TitleChangedEventArgs(title)));
+        }
+
+        public string Address => _page.Address;
+        public bool IsLoading => _page.IsLoading;
+
+        public event EventHandler<TitleChangedEventArgs> TitleChanged;
+
+        public Task LoadHtml(string html, string url) => _page.LoadHtml(html, url);
+
+        public Task<JavascriptResponse> EvaluateScriptAsync(string script, TimeSpan? timeout = null) => _page.EvaluateScriptAsync(script, timeout);
     }
 }
