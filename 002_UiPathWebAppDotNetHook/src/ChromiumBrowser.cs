@@ -13,18 +13,22 @@ namespace UiPath.WebAppDotNetHook
     {
         private string _title;
 
-        protected ChromiumBrowser(object control, string id, IntPtr browserWindow)
+        protected ChromiumBrowser(object control, string id)
         {
             Id = id;
-            BrowserWindow = browserWindow;
             VisualElement = FrameworkToolsFactory.CreateVisualFromRaw(control);
         }
 
         public string Id { get; }
-        public IntPtr BrowserWindow { get; }
+
+        /// <summary>
+        /// Read each time: the window that holds the control can come after the control is found.
+        /// </summary>
+        public IntPtr BrowserWindow => OnUiThread(() => ControlWindow);
         public IVisual VisualElement { get; }
         public bool IsModeSingleFrame => true;
 
+        protected abstract IntPtr ControlWindow { get; }
         protected abstract bool ControlIsLoading { get; }
         protected abstract string ControlAddress { get; }
         protected abstract bool ControlIsVisible { get; }

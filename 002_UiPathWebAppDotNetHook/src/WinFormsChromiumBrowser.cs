@@ -13,12 +13,13 @@ namespace UiPath.WebAppDotNetHook
         private readonly ChromiumWebBrowser _control;
 
         public WinFormsChromiumBrowser(ChromiumWebBrowser control, string id)
-            : base(control, id, WinFormsTools.OnUiThread(control, () => control.Handle))
+            : base(control, id)
         {
             _control = control;
             control.TitleChanged += OnTitleChanged;
         }
 
+        protected override IntPtr ControlWindow => _control.Handle;
         protected override bool ControlIsLoading => _control.IsLoading;
         protected override string ControlAddress => _control.Address;
         protected override bool ControlIsVisible => _control.Visible;

@@ -16,12 +16,13 @@ namespace UiPath.WebAppDotNetHook
         private readonly ChromiumWebBrowser _control;
 
         public WpfChromiumBrowser(ChromiumWebBrowser control, string id)
-            : base(control, id, control.Dispatcher.Invoke(() => (PresentationSource.FromVisual(control) as HwndSource)?.Handle ?? IntPtr.Zero))
+            : base(control, id)
         {
             _control = control;
             control.TitleChanged += OnTitleChanged;
         }
 
+        protected override IntPtr ControlWindow => (PresentationSource.FromVisual(_control) as HwndSource)?.Handle ?? IntPtr.Zero;
         protected override bool ControlIsLoading => _control.IsLoading;
         protected override string ControlAddress => _control.Address;
         protected override bool ControlIsVisible => _control.IsVisible;
