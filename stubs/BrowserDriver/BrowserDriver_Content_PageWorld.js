@@ -27,7 +27,7 @@
         // SetFocusedHtmlElement
         12: function (request) {
             var element = elementOf(request);
-            element.focus();
+            rt.focusOn(element);
             return { retCode: document.activeElement === element ? 0 : 1 };
         },
         // InjectAndRunJs

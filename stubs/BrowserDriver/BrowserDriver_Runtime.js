@@ -24,10 +24,15 @@ window.uipath_runtime = window.uipath_runtime || {
         });
         return new RegExp('^' + parts.join('.*') + '$').test(String(actual));
     },
-    // An attribute of any element: elements whose only interface is HTMLElement (b, em, section…)
-    // are bound by the script engine without the Element methods.
+    // Elements whose only interface is HTMLElement (b, em, section…) are bound by the script engine
+    // without working Element and HTMLElement methods, so these two call them through the prototypes.
+    // An attribute of any element.
     attributeOf: function (element, name) {
         return Element.prototype.getAttribute.call(element, name);
+    },
+    // Moves focus to any element, where it takes focus.
+    focusOn: function (element) {
+        HTMLElement.prototype.focus.call(element);
     },
     // The element's box from its inline left/top/width/height, in pixels.
     inlineBox: function (element) {
