@@ -26,9 +26,10 @@ namespace Tests
         }
 
         [Fact]
-        public void ProcessRawRequest_TextThatIsNotJson_GetsTheParseErrorEnvelope()
+        public void ProcessRawRequest_TextThatIsNotARequest_GetsTheParseErrorEnvelope()
         {
             Assert.Equal("{\"resultCode\":2,\"data\":\"\"}", Process("not json").ToString(Formatting.None));
+            Assert.Equal("{\"resultCode\":2,\"data\":\"\"}", Process("null").ToString(Formatting.None));
         }
 
         [Fact]

@@ -5,8 +5,8 @@ using UiPath.Code.Shared.BrowserRequests;
 namespace UiPath.WebAppDotNetHook
 {
     /// <summary>
-    /// Carries a prepared request JSON with an optional timeout and flags. RequestRaw is never
-    /// assigned here, so it stays null.
+    /// Carries a prepared request JSON with an optional timeout and flags, and the request parsed
+    /// from it as RequestRaw.
     /// </summary>
     internal class BaseScriptInputs : IScriptInputs
     {
@@ -24,8 +24,8 @@ namespace UiPath.WebAppDotNetHook
             Timeout    = timeout;
             Flags      = flags;
 
-            // The parsed object is discarded; only the JSON string is kept as InputJson.
             JsonTools.JsonTo<JObject>(inputJson, out var inputObj);
+            RequestRaw = inputObj;
         }
     }
 }

@@ -125,9 +125,14 @@ namespace UiPath.WebAppDotNetHook
             }
 
             var rrBrowser = browserRect.Value;
-            // GetTopmostWindowPosition is dereferenced with .Value, so a null result throws here,
-            // unlike the element rectangle above.
-            System.Windows.Rect windowRect = frameworkTools.GetTopmostWindowPosition(browser.VisualElement).Value;
+            System.Windows.Rect? topmostRect = frameworkTools.GetTopmostWindowPosition(browser.VisualElement);
+            if (topmostRect == null)
+            {
+                WebAppLogger.Error("GetBrowserPositionData failed - could not get topmost window position.");
+                return null;
+            }
+
+            System.Windows.Rect windowRect = topmostRect.Value;
             int originX = (int)windowRect.Left;
             int originY = (int)windowRect.Top;
 

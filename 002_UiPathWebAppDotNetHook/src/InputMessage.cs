@@ -29,8 +29,8 @@ namespace UiPath.WebAppDotNetHook
         }
 
         /// <summary>
-        /// Parses the same text three times; null is returned if any parse throws. Null input
-        /// passes all three and yields null views, which makes the constructor throw.
+        /// Parses the same text three times; null is returned if any parse throws or the text
+        /// (null or the JSON null literal) gives no request.
         /// </summary>
         public static InputMessage CreateFrom(string request)
         {
@@ -39,7 +39,7 @@ namespace UiPath.WebAppDotNetHook
                 return null;
             }
             
-            if (!JsonTools.JsonTo<RequestMetadata>(request, out var baseReq))
+            if (!JsonTools.JsonTo<RequestMetadata>(request, out var baseReq) || baseReq == null)
             {
                 return null;
             }

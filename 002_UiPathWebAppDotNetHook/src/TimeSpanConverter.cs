@@ -1,19 +1,20 @@
 using Newtonsoft.Json;
 using System;
+using System.Globalization;
 
 namespace UiPath.WebAppDotNetHook
 {
     /// <summary>
-    /// Writes a TimeSpan as a string of total milliseconds and reads it back as an int millisecond
-    /// count.
+    /// Writes a TimeSpan as a string of whole total milliseconds and reads it back as an int
+    /// millisecond count.
     /// </summary>
     internal class TimeSpanConverter : JsonConverter<TimeSpan>
     {
         public override void WriteJson(JsonWriter writer, TimeSpan value, JsonSerializer serializer)
         {
-            // Fractional milliseconds are kept in the written text, e.g. "1500.5", and with some
-            // cultures they appear with a comma.
-            string time_string = $"{value.TotalMilliseconds}";
+            // Fractional milliseconds are dropped, e.g. 1500.5 ms is written as "1500", so the
+            // reader's int parse takes the text back in any culture.
+            string time_string = ((int)value.TotalMilliseconds).ToString(CultureInfo.InvariantCulture);
             writer.WriteValue(time_string);
         }
 
