@@ -78,7 +78,7 @@ namespace Tests
         [Fact]
         public void Info_WithLogLevelSet_ReachesStandardError()
         {
-            Assert.Equal("[PortableTests.WriteInfo] hello" + Environment.NewLine, WriteInfoInFreshDomain("1", "hello"));
+            Assert.Matches(@"^\d{4}-\d\d-\d\d \d\d:\d\d:\d\d\.\d{3} Info \[PortableTests\.WriteInfo:[1-9]\d*\] hello\r?\n$", WriteInfoInFreshDomain("1", "hello"));
         }
 
         [Fact]
@@ -91,7 +91,7 @@ namespace Tests
         public void Info_LongMessage_IsCutToTheMaximumSize()
         {
             string written = WriteInfoInFreshDomain("1", new string('a', 15000));
-            Assert.Equal("[PortableTests.WriteInfo] ".Length + 10240 + Environment.NewLine.Length, written.Length);
+            Assert.Equal("] ".Length + 10240 + Environment.NewLine.Length, written.Length - written.IndexOf("] "));
         }
     }
 }

@@ -6,19 +6,18 @@ using System.Runtime.CompilerServices;
 namespace UiPath.Driver.Logging.Shared
 {
     /// <summary>
-    /// Passed by value, so Write edits a copy and each writer receives its own copy. Timestamp,
-    /// Level and LineNumber can only be read inside the struct.
+    /// Passed by value, so Write edits a copy and each writer receives its own copy.
     /// </summary>
     internal struct LogEntry
     {
-        public DateTime Timestamp { set; private get; }
-        public LogLevel Level { set; private get; }
+        public DateTime Timestamp { set; get; }
+        public LogLevel Level { set; get; }
 
         public string Message { set; get; }
 
         public string FileName { set; get; }
 
-        public int LineNumber { set; private get; }
+        public int LineNumber { set; get; }
 
         public string MemberName { set; get; }
     }

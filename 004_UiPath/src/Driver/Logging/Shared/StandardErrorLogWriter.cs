@@ -9,7 +9,7 @@ namespace UiPath.Driver.Logging.Shared
     {
         public void WriteLog(LogEntry e)
         {
-            Console.Error.WriteLine($"[{e.FileName}.{e.MemberName}] {e.Message}");
+            Console.Error.WriteLine($"{e.Timestamp:yyyy-MM-dd HH:mm:ss.fff} {e.Level} [{e.FileName}.{e.MemberName}:{e.LineNumber}] {e.Message}");
         }
     }
 }
